@@ -1,6 +1,6 @@
 using BT910.Database;
 using BT910.Dtos;
-using BT910.Models.BT910Protocol;
+using static BT910.Models.BT910Protocol;
 using System.Globalization;
 using TestResult = BT910.Models.BT910Protocol.TestResult;
 
@@ -21,11 +21,8 @@ namespace BT910.Services
 
         public async Task SeedAllDataAsync()
         {
-            int count = LandarenTesterConstants.MAX_TEST_RESULT_COUNT - _batteryService.GetCount();
-            if (count > 0)
-            {
-                await _batteryService.Insert(GenerateBatteryTestDummy(count));
-            }
+            await SeedSpecificDataAsync<BatteryTestResultDto>();
+            await SeedSpecificDataAsync<SystemTestResultDto>();
         }
 
         public async Task SeedSpecificDataAsync<T>() where T : class

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
-using BT910.Properties;
 using BT910.Views;
 using ClosedXML.Excel;
 using static System.Net.WebRequestMethods;

@@ -3,7 +3,6 @@ using BT910.Extensions;
 using BT910.Models;
 using BT910.Resources.Locale;
 using BT910.Services;
-using BT910.Services.Wrappers;
 using BT910.Views;
 using Microsoft.Win32;
 using System;
@@ -101,7 +100,7 @@ namespace BT910.Models
 
                 // Start burning
                 LogService.Info("Start burning...");
-                return (await _firmwarwUpdateService.DoBurning() == true) ? FirmwareUpdateResult.OK : FirmwareUpdateResult.Fail;
+                return (await _firmwarwUpdateService.DoBurning() == true) ? FirmwareUpdateResult.Sucess : FirmwareUpdateResult.Fail;
             }
             catch
             {

@@ -3,7 +3,7 @@ using BT910.Command;
 using BT910.Database;
 using BT910.Dtos;
 using BT910.Models;
-using BT910.Models.BT910Protocol;
+using static BT910.Models.BT910Protocol;
 using BT910.Services;
 using BT910.Views;
 using ClosedXML.Excel;
@@ -42,6 +42,7 @@ namespace BT910.ViewModels
 
             _batteryTestResultService = battteryTestResultService;
             _systemTestResultService = systemTestResultService;
+            RegisterServices(battteryTestResultService, systemTestResultService);
 
             XslHelper.ProgressChanged += backgroundWorkerWindow.Worker_ProgressChanged;
             DQAService.CultureInfoChanged += () =>
@@ -319,7 +320,7 @@ namespace BT910.ViewModels
                 var percentage = 0;
                 for (int index = 1; index < csvData.Length; index++)
                 {
-                    var field = csvData[index].Split(',')[2].Replace("'", "");
+                    var field = csvData[index].Split(',')[1].Replace("'", "");
                     var stringData = csvData[index].Replace("'", "").Split(',');
 
                     if(field.Equals(batteryTestType))

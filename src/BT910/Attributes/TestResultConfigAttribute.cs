@@ -1,4 +1,3 @@
-using BT910.Views.DisplayOptions;
 using System;
 
 namespace BT910.Attributes;

@@ -91,7 +91,7 @@ namespace BT910.ViewModels
                                       Translator.getCurrentValue("resNotice"),
                                       MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
-                    else if (updateResult == FirmwareUpdateResult.OK)
+                    else if (updateResult == FirmwareUpdateResult.Sucess)
                     {
                         MessageBox.Show(Translator.getCurrentValue("resFWUpdate_Success"),
                                       Translator.getCurrentValue("resInfo"),

@@ -1,4 +1,4 @@
-using BT910.Messenges;
+using BT910.Resources.Locale;
 using BT910.Services;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,6 +13,18 @@ namespace BT910.Views
         public MainWindow()
         {
             InitializeComponent();
+            SetTexts();
+
+            DQAService.CultureInfoChanged += SetTexts;
+        }
+
+        private void SetTexts()
+        {
+            Title = LandarenTesterConstants.APPLICATION_NAME;
+            Menu_DownloadTestResult.Content = Translator.getCurrentValue(nameof(ResTexts.resDownload));
+            Menu_ViewTestResult.Content = Translator.getCurrentValue(nameof(ResTexts.resViewResult));
+            Menu_DeleteTestResult.Content = Translator.getCurrentValue(nameof(ResTexts.resDelete));
+            Menu_FirmwareUpdate.Content = Translator.getCurrentValue(nameof(ResTexts.resFWUpdate));
         }
     }
 }

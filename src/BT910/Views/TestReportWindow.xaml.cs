@@ -20,11 +20,21 @@ namespace BT910.Views
         {
             InitializeComponent();
             SetupDataGrid(TestResultDataGrid);
+            SetTexts();
 
             DQAService.CultureInfoChanged += () =>
             {
                 SetupDataGrid(TestResultDataGrid);
+                SetTexts();
             };
+        }
+
+        private void SetTexts()
+        {
+            Btn_Print.Content = Translator.getCurrentValue("resReport_Print");
+            Btn_Export.Content = Translator.getCurrentValue("resReport_Export");
+            Btn_Delete.Content = Translator.getCurrentValue("resReport_Delete");
+            Txt_KeywordHit.Text = Translator.getCurrentValue("resReport_Search");
         }
 
         private void SetupDataGrid(DataGrid dataGrid)

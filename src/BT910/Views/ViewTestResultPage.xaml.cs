@@ -1,5 +1,5 @@
-using BT910.Common;
 using BT910.Dtos;
+using BT910.Resources.Locale;
 using BT910.Services;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Win32;
@@ -16,6 +16,16 @@ namespace BT910.Views
         public ViewTestResultPage()
         {
             InitializeComponent();
+            SetTexts();
+
+            DQAService.CultureInfoChanged += SetTexts;
+        }
+
+        private void SetTexts()
+        {
+            Btn_BatteryTestReport.Content = Translator.getCurrentValue(nameof(ResTexts.resReport_BatteryTest));
+            Btn_SystemTestReport.Content = Translator.getCurrentValue(nameof(ResTexts.resReport_SystemTest));
+            Btn_Import.Content = Translator.getCurrentValue(nameof(ResTexts.resViewResult_Import));
         }
     }
 }

@@ -47,6 +47,11 @@ namespace BT910.Database
             return await SaveDbSetAsync();
         }
 
+        internal virtual bool isDuplicate(T entity)
+        {
+            return false;
+        }
+
         public virtual async Task<bool> Update(IEnumerable<T> entities)
         {
             foreach (var entity in entities)

@@ -1,5 +1,6 @@
+using BT910.Dtos;
 using BT910.Models;
-using BT910.Models.BT910Protocol;
+using static BT910.Models.BT910Protocol;
 
 namespace BT910.Database
 {
@@ -34,6 +35,23 @@ namespace BT910.Database
         {
             this.values = this.values.Concat(values);
             return Task.FromResult(true);
+        }
+
+        public Task<bool> Delete(IEnumerable<T> values)
+        {
+            this.values = this.values.Except(values).ToList();
+            return Task.FromResult(true);
+        }
+
+        public Task<bool> Update(IEnumerable<T> values)
+        {
+            return Task.FromResult(true);
+        }
+
+        public Task<IEnumerable<T>> SearchTestResultsAsync(string searchKey)
+        {
+            return Task.FromResult(string.IsNullOrEmpty(searchKey) ? values :
+                values.Where(x => x.GetType().GetProperties().Any(p => Convert.ToString(p.GetValue(x))?.Contains(searchKey) == true)).ToList());
         }
 
         private IEnumerable<T> GenerateDummyList()
