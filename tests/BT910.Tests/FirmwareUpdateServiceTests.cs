@@ -18,6 +18,7 @@ public class FirmwareUpdateServiceTests
             {
                 zip.AddEntry($"BT910_{code}_V01.B.bin", new byte[] { 1, 2, 3 });
                 zip.AddEntry("readme.txt", "not firmware");
+                zip.AddEntry($"../BT910_{code}_V09.A.bin", new byte[] { 4 });
                 zip.Save(zipPath);
             }
             var service = new FirmwareUpdateService();
@@ -25,6 +26,7 @@ public class FirmwareUpdateServiceTests
 
             var files = service.ExtractFirmwareFiles(Path.Combine(folder, "bin"), zipPath);
             Assert.True(File.Exists(Assert.Single(files).Value));
+            Assert.False(File.Exists(Path.Combine(folder, $"BT910_{code}_V09.A.bin")));
             Assert.Equal(FirmwareUpdateResult.FileIsMatch, service.FirmwareFileValidation(device, files));
 
             device.FirmwareVersion = "V01.B";
