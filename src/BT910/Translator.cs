@@ -11,6 +11,18 @@ namespace BT910
         // {enum type, {value, text}} of BT910Protocol's enums in the current culture
         private static Dictionary<Type, Dictionary<Enum, string>> _enumTexts;
 
+        private static Dictionary<Type, Dictionary<Enum, string>> EnumTexts
+        {
+            get
+            {
+                if (_enumTexts == null)
+                {
+                    LoadLocalizations();
+                }
+                return _enumTexts;
+            }
+        }
+
         public static string getCurrentValue(string key)
         {
             return ResTexts.ResourceManager.GetString(key, CultureInfo.CurrentUICulture);
@@ -20,7 +32,7 @@ namespace BT910
         {
             _enumTexts = typeof(BT910Protocol).GetNestedTypes().Where(t => t.IsEnum).ToDictionary(
                 t => t,
-                t => Enum.GetValues(t).Cast<Enum>().Distinct().ToDictionary(v => v, GetEnumText));
+                t => Enum.GetValues(t).Cast<Enum>().ToDictionary(v => v, GetEnumText));
         }
 
         private static string GetEnumText(Enum value)
@@ -31,11 +43,7 @@ namespace BT910
 
         public static string ConvertEnumToLocalizeString(object value, Type enumType)
         {
-            if (_enumTexts == null)
-            {
-                LoadLocalizations();
-            }
-            if (_enumTexts.TryGetValue(enumType, out var texts) && texts.TryGetValue((Enum)value, out var text))
+            if (EnumTexts.TryGetValue(enumType, out var texts) && texts.TryGetValue((Enum)value, out var text))
             {
                 return text;
             }
@@ -57,11 +65,7 @@ namespace BT910
 
         public static List<KeyValuePair<string, int>> GetEnumByString(string text)
         {
-            if (_enumTexts == null)
-            {
-                LoadLocalizations();
-            }
-            return _enumTexts.SelectMany(type => type.Value
+            return EnumTexts.SelectMany(type => type.Value
                     .Where(pair => string.Equals(pair.Value, text?.Trim(), StringComparison.OrdinalIgnoreCase))
                     .Select(pair => new KeyValuePair<string, int>(type.Key.Name, Convert.ToInt32(pair.Key))))
                 .ToList();

@@ -13,6 +13,7 @@ namespace BT910.Views
         public MainWindow()
         {
             InitializeComponent();
+            Title = LandarenTesterConstants.APPLICATION_NAME;
             SetTexts();
 
             DQAService.CultureInfoChanged += SetTexts;
@@ -20,7 +21,6 @@ namespace BT910.Views
 
         private void SetTexts()
         {
-            Title = LandarenTesterConstants.APPLICATION_NAME;
             Menu_DownloadTestResult.Content = Translator.getCurrentValue(nameof(ResTexts.resDownload));
             Menu_ViewTestResult.Content = Translator.getCurrentValue(nameof(ResTexts.resViewResult));
             Menu_DeleteTestResult.Content = Translator.getCurrentValue(nameof(ResTexts.resDelete));
