@@ -362,7 +362,7 @@ where TModel : TestResultBase<TDto>
         }
         else
         {
-            var results = ConvertToModelList(await _testResultService.SearchTestResultsAsync(keyword));
+            var results = ConvertToModelList(await _testResultService.SearchTestResultsAsync(keyword) ?? []);
             results = results.OrderByDescending(x => x.GetType().GetProperty("TestTime").GetValue(x, null));
             TestResults = new System.Collections.ObjectModel.ObservableCollection<TModel>(results);
         }

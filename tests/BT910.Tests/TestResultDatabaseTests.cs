@@ -60,6 +60,7 @@ public class TestResultDatabaseTests
         Assert.Equal(new[] { "2024/01/03 08:00:00", "2024/01/02 08:00:00" },
             (await service.SearchTestResultsAsync("TestTime >= '2024/01/02'")).Select(x => x.TestTime));
         Assert.Equal(3, (await service.SearchTestResultsAsync("")).Count());
+        Assert.Null(await service.SearchTestResultsAsync("NoSuchColumn = 1"));
     }
 
     [Fact]
