@@ -12,7 +12,7 @@ namespace BT910.Models
 {
     [LocalizationDescription(nameof(ResTexts.resReport_SystemTest), typeof(ResTexts))]
     [TestResultConfig(
-        PropertyPrefix = nameof(BT910Protocol.TestType.BatteryTest),
+        PropertyPrefix = nameof(BT910Protocol.TestType.SystemTest),
         DisplayNameKey = nameof(ResTexts.resReport_SystemTest),
         ResourceType = typeof(ResTexts),
         DtoType = typeof(SystemTestResultDto))]

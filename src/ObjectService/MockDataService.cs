@@ -60,15 +60,15 @@ namespace BT910.Services
                     BatteryType = (BatteryType)GetRandomNumber(0, 4),
                     Rating = (Rating)GetRandomNumber(0, 6),
                     Capacity = GetRandomNumber(20, 1000).ToString(),
-                    IsBatteryInVehicle = (IsBatteryInVehicle)GetRandomNumber(0, 1),
+                    IsBatteryInVehicle = (IsBatteryInVehicle)GetRandomNumber(0, 2),
                     IsBatteryCharged = (IsBatteryCharged)GetRandomNumber(0, 2),
                     TestTime = DateTime.Now.AddDays(GetRandomNumber(-500, 500)).AddMinutes(GetRandomNumber(-60, 60)).ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture),
                     MeasuredVoltage = (GetRandomNumber(800, 1499) / 100.0).ToString() + "V",
                     SOC = GetRandomNumber(1, 100).ToString() + "%",
                     MeasuredCapacity = GetRandomNumber(20, 1000).ToString(),
                     SOH = GetRandomNumber(1, 100).ToString() + "%",
-                    IR = (GetRandomNumber(100, 9999) / 100).ToString() + "mΩ",
-                    Temperature = (Temperature)GetRandomNumber(0, 1)
+                    IR = (GetRandomNumber(100, 9999) / 100.0).ToString() + "mΩ",
+                    Temperature = (Temperature)GetRandomNumber(0, 2)
                 });
             }
             return dummies;
@@ -82,7 +82,7 @@ namespace BT910.Services
                 dummies.Add(new SystemTestResultDto
                 {
                     TestType = TestType.SystemTest,
-                    DieselCheck = (DieselCheck)GetRandomNumber(0, 1),
+                    DieselCheck = (DieselCheck)GetRandomNumber(0, 2),
                     VoltageChannel = (VoltageChannel)GetRandomNumber(1, 3),
                     TestTime = DateTime.Now.AddDays(GetRandomNumber(-500, 500)).AddMinutes(GetRandomNumber(-60, 60)).ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture),
                     CrankingResult = (CrankingResult)GetRandomNumber(0, 2),

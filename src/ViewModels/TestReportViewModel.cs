@@ -34,9 +34,7 @@ internal class TestReportViewModel<TModel, TDto> : TestReportViewModelBase<TMode
             await LoadTestResults();
             TestResultsChanged?.Invoke(count);
         };
-        XslHelper.ProgressChanged += backgroundWorkerWindow.Worker_ProgressChanged;
-        PrintService.ProgressChanged += backgroundWorkerWindow.Worker_ProgressChanged;
-        testResultService.ProgressChanged += backgroundWorkerWindow!.Worker_ProgressChanged;
+        testResultService.ProgressChanged += percent => backgroundWorkerWindow.Worker_ProgressChanged(percent);
         TestResults = new System.Collections.ObjectModel.ObservableCollection<TModel>();
 
         PrintCommand = new RelayCommand(Print);
@@ -114,15 +112,16 @@ where TModel : TestResultBase<TDto>
         {
             initializeView();
         };
-        XslHelper.ProgressChanged += backgroundWorkerWindow.Worker_ProgressChanged;
-        PrintService.ProgressChanged += backgroundWorkerWindow.Worker_ProgressChanged;
+        // through the field: initializeView replaces the window
+        XslHelper.ProgressChanged += percent => backgroundWorkerWindow.Worker_ProgressChanged(percent);
+        PrintService.ProgressChanged += percent => backgroundWorkerWindow.Worker_ProgressChanged(percent);
     }
 
     internal async void initializeView()
     {
         backgroundWorkerWindow = new BackgroundWorkerWindow(Translator.getCurrentValue("resDownload_Transferring"))!;
         TestResultType = GetLocalizedTestType();
-        MainWindowTitle = MainWindowTitle + " - " + TestResultType;
+        MainWindowTitle = AppName + " - " + TestResultType;
         _defaultFileName = TestResultType;
         await LoadTestResults();
     }
@@ -195,7 +194,10 @@ where TModel : TestResultBase<TDto>
 
                 foreach (var bitmapSource in printSources)
                 {
-                    printDialog.PrintVisual(new System.Windows.Controls.Image { Source = bitmapSource }, "Print");
+                    var image = new System.Windows.Controls.Image { Source = bitmapSource };
+                    image.Measure(new Size(printAbleAreaWidth, printAbleAreaHeight));
+                    image.Arrange(new Rect(0, 0, printAbleAreaWidth, printAbleAreaHeight));
+                    printDialog.PrintVisual(image, "Print");
 
                     int currentPercent = (int)((current / (double)total) * 100);
                     if (currentPercent != lastPercent)

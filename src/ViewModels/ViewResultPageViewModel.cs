@@ -44,7 +44,7 @@ namespace BT910.ViewModels
             _systemTestResultService = systemTestResultService;
             RegisterServices(battteryTestResultService, systemTestResultService);
 
-            XslHelper.ProgressChanged += backgroundWorkerWindow.Worker_ProgressChanged;
+            XslHelper.ProgressChanged += percent => backgroundWorkerWindow.Worker_ProgressChanged(percent);
             DQAService.CultureInfoChanged += () =>
             {
                 backgroundWorkerWindow = new BackgroundWorkerWindow(Translator.getCurrentValue("resDownload_Transferring"));
@@ -266,10 +266,12 @@ namespace BT910.ViewModels
             }
         }
 
-        private bool ImportFromExcel(string filePath)
+        private async Task<bool> ImportFromExcel(string filePath)
         {
             try
             {
+                var batteryDatas = new List<BatteryTestResult>();
+                var systemDatas = new List<SystemTestResult>();
 
                 foreach (var sheet in XslHelper.GetSheet(filePath))
                 {
@@ -281,8 +283,7 @@ namespace BT910.ViewModels
                         if (datas == null)
                             return false;
 
-                        if (datas.Count > 0)
-                            _batteryTestResultService.Insert(datas.Select(x => x.ConvertToDto()));
+                        batteryDatas.AddRange(datas);
                     }
                     else if (Translator.getCurrentValue("resReport_SystemTest").Equals(sheet.Name))
                     {
@@ -291,13 +292,18 @@ namespace BT910.ViewModels
                         if (datas == null)
                             return false;
 
-                        if (datas.Count > 0)
-                            _systemTestResultService.Insert(datas.Select(x => x.ConvertToDto()));
+                        systemDatas.AddRange(datas);
                     }
                     else
                         return false;
 
                 }
+
+                // every sheet is read before any is saved
+                if (batteryDatas.Count > 0 && !await _batteryTestResultService.Insert(batteryDatas.Select(x => x.ConvertToDto())))
+                    return false;
+                if (systemDatas.Count > 0 && !await _systemTestResultService.Insert(systemDatas.Select(x => x.ConvertToDto())))
+                    return false;
 
                 return true;
             }
@@ -308,7 +314,7 @@ namespace BT910.ViewModels
             }
         }
 
-        private bool ImportFromCSV(string filePath, string batteryTestType, string systemTestType)
+        private async Task<bool> ImportFromCSV(string filePath, string batteryTestType, string systemTestType)
         {
             string[] csvData = File.ReadAllLines(filePath);
 
@@ -320,8 +326,8 @@ namespace BT910.ViewModels
                 var percentage = 0;
                 for (int index = 1; index < csvData.Length; index++)
                 {
-                    var field = csvData[index].Split(',')[1].Replace("'", "");
-                    var stringData = csvData[index].Replace("'", "").Split(',');
+                    var stringData = XslHelper.SplitCsvLine(csvData[index]);
+                    var field = stringData[1];
 
                     if(field.Equals(batteryTestType))
                     {
@@ -343,10 +349,10 @@ namespace BT910.ViewModels
                     }
                 }
 
-                if (batteryTestData.Count > 0)
-                    _batteryTestResultService.Insert(batteryTestData);
-                if (systemTestDatas.Count > 0)
-                    _systemTestResultService.Insert(systemTestDatas);
+                if (batteryTestData.Count > 0 && !await _batteryTestResultService.Insert(batteryTestData))
+                    return false;
+                if (systemTestDatas.Count > 0 && !await _systemTestResultService.Insert(systemTestDatas))
+                    return false;
 
                 return true;
             }

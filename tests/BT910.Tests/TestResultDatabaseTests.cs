@@ -61,6 +61,9 @@ public class TestResultDatabaseTests
             (await service.SearchTestResultsAsync("TestTime >= '2024/01/02'")).Select(x => x.TestTime));
         Assert.Equal(3, (await service.SearchTestResultsAsync("")).Count());
         Assert.Null(await service.SearchTestResultsAsync("NoSuchColumn = 1"));
+        // a condition's value is taken as text, quoted or not; a keyword's own % is a wildcard
+        Assert.Equal("back yard", Assert.Single(await service.SearchTestResultsAsync("Note = back yard")).Note);
+        Assert.Equal("back yard", Assert.Single(await service.SearchTestResultsAsync("%yard")).Note);
     }
 
     [Fact]

@@ -6,6 +6,7 @@ namespace BT910.Attributes;
 public class TestResultConfigAttribute : Attribute {
     public string PropertyPrefix { get; set; }
     public string DisplayNameKey { get; set; }
+    public string GroupDisplayNameKey { get; set; }
     public Type ResourceType { get; set; }
     public Type DtoType { get; set; }
     public TestResultConfigAttribute()
@@ -15,6 +16,7 @@ public class TestResultConfigAttribute : Attribute {
     {
         PropertyPrefix = propertyPrefix;
         DisplayNameKey = displayNameKey;
+        GroupDisplayNameKey = groupDisplayNameKey;
         this.ResourceType = resourceType;
         this.DtoType = dtoType;
     }

@@ -63,7 +63,7 @@ namespace BT910.Services
             #endregion
             foreach (var item in items)
             {
-                if (IsNewPageNeeded(currentHeight, settings))
+                if (IsNewPageNeeded(currentHeight, CalculateCellHeight(item, headers.Count, columnWidths, settings), settings))
                 {
                     previewImage.Add(CreateBitmapFromDrawing(drawingVisual, drawingContext, settings));
                     drawingVisual = new DrawingVisual();
@@ -282,9 +282,9 @@ namespace BT910.Services
             }
             drawingContext.DrawText(formattedText, new System.Windows.Point(x + settings.TextPadding, y + settings.TextPadding));
         }
-        private static bool IsNewPageNeeded(int currentHeight, PreviewSettings settings)
+        private static bool IsNewPageNeeded(int currentHeight, int rowHeight, PreviewSettings settings)
         {
-            return currentHeight + 2 * settings.Margin >= settings.HeightPerPage;
+            return currentHeight + rowHeight + settings.Margin >= settings.HeightPerPage;
         }
         private static BitmapSource CreateBitmapFromDrawing(DrawingVisual drawingVisual, DrawingContext drawingContext, PreviewSettings settings)
         {

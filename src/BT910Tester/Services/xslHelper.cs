@@ -3,6 +3,7 @@ using ClosedXML.Excel;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 
 namespace BT910.Services
@@ -193,7 +194,7 @@ namespace BT910.Services
                     {
                         if (prop.Name == "ID" || prop.Name == "IsSelected") continue;
                         string val = "'" + Convert.ToString(prop.GetValue(item, null));
-                        stringBuilder.Append(val);
+                        stringBuilder.Append(val.Contains(',') || val.Contains('"') ? "\"" + val.Replace("\"", "\"\"") + "\"" : val);
                         stringBuilder.Append(",");
                     }
                     stringBuilder.AppendLine();
@@ -221,7 +222,7 @@ namespace BT910.Services
             List<T> dataList = new List<T>();
             for (int i = 1; i < lines.Length; i++)
             {
-                string[] values = lines[i].Replace("'", "").Split(',');
+                string[] values = SplitCsvLine(lines[i]);
                 T entity = Activator.CreateInstance<T>();
 
                 PropertyInfo[] properties = typeof(T).GetProperties();
@@ -236,6 +237,12 @@ namespace BT910.Services
             }
             return dataList;
         }
+
+        // a line's fields as ExportToCsv writes them: a quoted field keeps its commas, and each field loses its leading '
+        internal static string[] SplitCsvLine(string line) =>
+            Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)")
+                .Select(x => x.Length > 1 && x.StartsWith('"') && x.EndsWith('"') ? x[1..^1].Replace("\"\"", "\"") : x)
+                .Select(x => x.StartsWith('\'') ? x[1..] : x).ToArray();
         #endregion
     }
 }

@@ -7,6 +7,7 @@ using Microsoft.EntityFrameworkCore.Metadata;
 
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace BT910.Database
 {
@@ -148,7 +149,12 @@ namespace BT910.Database
                 object[] parameters = Array.Empty<object>();
                 if (searchKey.Contains('='))
                 {
-                    sql = $"SELECT * FROM {tableName} WHERE {searchKey} ORDER BY TestTime DESC";
+                    // a condition: one of the table's columns, a comparison, and a value that goes in as a parameter
+                    var condition = Regex.Match(searchKey, @"^\s*(\w+)\s*(==?|!=|<=|>=)\s*'?(.*?)'?\s*$");
+                    var column = _dbContext.Model.FindEntityType(typeof(T)).GetProperties().Select(p => p.GetColumnName())
+                        .First(c => condition.Success && c.Equals(condition.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
+                    sql = $"SELECT * FROM {tableName} WHERE {column} {condition.Groups[2].Value} {{0}} ORDER BY TestTime DESC";
+                    parameters = new object[] { condition.Groups[3].Value };
                 }
                 else
                 {
@@ -210,7 +216,7 @@ namespace BT910.Database
             IEnumerable<string> conditions;
             if (searchKey.Contains('%'))
             {
-                conditions = properties.Select(column => column + " = {0}");
+                conditions = properties.Select(column => column + " LIKE {0}");
             }
             else
             {
