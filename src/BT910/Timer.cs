@@ -7,6 +7,7 @@ namespace BT910
 
         public void Start(double milliseconds)
         {
+            tmrComm?.Dispose();
             timedout = false;
             tmrComm = new System.Threading.Timer(_ => timedout = true, null, (long)milliseconds, System.Threading.Timeout.Infinite);
         }

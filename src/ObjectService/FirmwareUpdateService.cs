@@ -72,7 +72,7 @@ public class FirmwareUpdateService
 
         foreach (var (fileName, filePath) in files)
         {
-            var firmwareFilename = Regex.Replace(fileName, ".bin", "",RegexOptions.IgnoreCase);
+            var firmwareFilename = Regex.Replace(fileName, @"\.bin$", "",RegexOptions.IgnoreCase);
             var filepath = filePath;
 
             var pattern = LandarenTesterConstants.DeviceVersionPattern;
@@ -236,6 +236,7 @@ public class FirmwareUpdateService
                 {
                     outputWaitHandle.WaitOne(timeout/100);
                     errorWaitHandle.WaitOne(timeout/100);
+                    cmdProcess.Dispose();
                 }
             }
         }

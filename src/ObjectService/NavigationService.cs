@@ -93,6 +93,8 @@ namespace BT910.Services
             }
             Application.Current.Dispatcher.InvokeAsync(() =>
             {
+                // the dispatcher runs one call at a time: a second call queued before the first ran stops here
+                if (isAlreadyNavigated) return;
                 isAlreadyNavigated = true;
                 _launchWindow.Hide();
                 _mainWindowViewModel = _serviceProvider.GetRequiredService<MainWindowViewModel>();

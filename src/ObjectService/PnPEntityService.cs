@@ -15,10 +15,11 @@ namespace BT910.Services
             try
             {
                 query = $"SELECT * FROM Win32_PnPEntity WHERE PNPDeviceID LIKE '%VID_{EscapeWql(vid)}&PID_{EscapeWql(pid)}%'";
-                var managementObjectSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
-                var managementObjects = managementObjectSearcher.Get();
+                using var managementObjectSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
+                using var managementObjects = managementObjectSearcher.Get();
                 foreach (ManagementObject managementObject in managementObjects)
                 {
+                    using var _ = managementObject;
                     var pnpClassGuid = new Guid((string)managementObject["ClassGuid"]);
 
                     var pnpEntityInfo = new PnPEntityInfo
@@ -56,9 +57,9 @@ namespace BT910.Services
         internal static ManagementObject GetUSBDeviceInfo(string portName)
         {
             string query = "SELECT * FROM Win32_PnPEntity WHERE Caption LIKE '%(" + EscapeWql(portName) + ")%'";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", query);
-            var matchingUsbDevices = searcher.Get().OfType<ManagementObject>();
-            return matchingUsbDevices.FirstOrDefault();
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", query);
+            using var matchingUsbDevices = searcher.Get();
+            return matchingUsbDevices.OfType<ManagementObject>().FirstOrDefault();
         }
 
         private static string EscapeWql(string value)

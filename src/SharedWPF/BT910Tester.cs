@@ -102,8 +102,9 @@ namespace BT910.Models
                 LogService.Info("Start burning...");
                 return (await _firmwarwUpdateService.DoBurning() == true) ? FirmwareUpdateResult.Sucess : FirmwareUpdateResult.Fail;
             }
-            catch
+            catch (Exception ex)
             {
+                LogService.Error(ex.Message);
                 return FirmwareUpdateResult.Fail;
             }
             finally

@@ -184,7 +184,7 @@ namespace BT910.ViewModels
                 new LanguageItem { CultureCode = "es", DisplayName = "西班牙文" },
                 new LanguageItem { CultureCode = "it-IT", DisplayName = "義大利文" },
                 new LanguageItem { CultureCode = "nl-NL", DisplayName = "荷蘭文" },
-                new LanguageItem { CultureCode = "pl-Pl", DisplayName = "波蘭文" },
+                new LanguageItem { CultureCode = "pl-PL", DisplayName = "波蘭文" },
                 new LanguageItem { CultureCode = "pt-PT", DisplayName = "葡萄牙文" },
                 new LanguageItem { CultureCode = "tr-TR", DisplayName = "土耳其文" },
                 new LanguageItem { CultureCode = "ro", DisplayName = "羅馬尼亞文" },

@@ -110,7 +110,7 @@ namespace BT910.ViewModels
             }
             finally
             {
-                _bt910Tester.TesterStatusChanged?.Invoke(DEVICE_STATUS.ReadWrite);
+                _bt910Tester?.TesterStatusChanged?.Invoke(DEVICE_STATUS.ReadWrite);
                 ChangeAllowUseStatus(true);
             }
         }
@@ -173,7 +173,10 @@ namespace BT910.ViewModels
                 return false;
             }
 
-            return await service.Insert(dataList);
+            // a failed save goes to Download's catch and its failure message
+            if (!await service.Insert(dataList))
+                throw new InvalidOperationException($"Saving {typeof(T).Name} failed.");
+            return true;
         }
 
 

@@ -108,6 +108,9 @@ namespace BT910.ViewModels
             catch (Exception e)
             {
                 LogService.Error(e.Message);
+                MessageBox.Show(Translator.getCurrentValue("resFWUpdate_Failed"),
+                              Translator.getCurrentValue("resError"),
+                              MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {

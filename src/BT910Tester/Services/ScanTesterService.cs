@@ -65,7 +65,7 @@ namespace BT910.Services
                     }
                 }
                 isScanning = false;
-            }, ScanDevice_TaskToken);
+            });
 
         }
         public void StopScanTask()
