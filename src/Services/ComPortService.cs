@@ -53,14 +53,14 @@ namespace BT910.Services
             SerialPort.DiscardOutBuffer();
             if (SendData(cmdByteArray) == true)
             {
-                Timer tt = new Timer();
-                tt.Start(timeoutTime);
+                Timer timer = new Timer();
+                timer.Start(timeoutTime);
 
-                while (SerialPort.BytesToRead == 0 && tt.timedout == false)
+                while (SerialPort.BytesToRead == 0 && timer.timedout == false)
                 {
                     Thread.Sleep(20);
                 }
-                tt.tmrComm.Dispose();
+                timer.tmrComm.Dispose();
                 return ReceiveData();
             }
             return "No response";

@@ -148,7 +148,7 @@ namespace BT910.Services
             int minLength = originalLength - 1;
             double minWidth = double.MaxValue;
 
-            string getOriginalText = originalText;
+            string previousText = originalText;
             FormattedText formattedText = CreateFormattedText(originalText, maxWidth, settings);
 
             while (formattedText.MinWidth > maxWidth)
@@ -158,14 +158,14 @@ namespace BT910.Services
                 {
                     return CreateFormattedText(originalText, maxWidth, settings);
                 }
-                string temp = originalText.Insert(minLength, Environment.NewLine);
-                formattedText = CreateFormattedText(temp, maxWidth, settings);
+                string wrappedText = originalText.Insert(minLength, Environment.NewLine);
+                formattedText = CreateFormattedText(wrappedText, maxWidth, settings);
                 if (formattedText.MinWidth > minWidth)
                 {
-                    return CreateFormattedText(getOriginalText, maxWidth, settings);
+                    return CreateFormattedText(previousText, maxWidth, settings);
                 }
                 minWidth = formattedText.MinWidth;
-                getOriginalText = temp;
+                previousText = wrappedText;
             }
             return formattedText;
         }

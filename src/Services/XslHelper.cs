@@ -22,7 +22,7 @@ namespace BT910.Services
             try
             {
                 var worksheet = workbook.Worksheets.Add(SheetName);
-                int tempI = 1;
+                int columnIndex = 1;
 
                 #region Creating header row
                 int progressCount = 1;
@@ -34,11 +34,11 @@ namespace BT910.Services
                     if (prop.Name == "ID" || prop.Name == "IsSelected") continue;
                     if (prop.GetCustomAttribute(typeof(System.ComponentModel.DescriptionAttribute)) is System.ComponentModel.DescriptionAttribute desc)
                     {
-                        worksheet.Cell(1, tempI++).Value = desc.Description;
+                        worksheet.Cell(1, columnIndex++).Value = desc.Description;
                     }
                     else
                     {
-                        worksheet.Cell(1, tempI++).Value = prop.Name;
+                        worksheet.Cell(1, columnIndex++).Value = prop.Name;
 
                         int progressFileWriting = (int)(progressCount / (double)totalDataCount * 100);
                         if (progressFileWriting != lastReportedProgress)
@@ -148,13 +148,13 @@ namespace BT910.Services
             workbook = new XLWorkbook();
         }
 
-        internal static bool ExportToCsv<T>(List<T> ts, string fileName)
+        internal static bool ExportToCsv<T>(List<T> data, string fileName)
         {
             try
             {
                 StringBuilder stringBuilder = new StringBuilder();
 
-                int tempI = 1;
+                int progressCount = 1;
                 PropertyInfo[] fieldList = typeof(T).GetProperties();
                 int totalDataCount = fieldList.Length;
                 int lastReportedProgress = 0;
@@ -172,23 +172,23 @@ namespace BT910.Services
                         stringBuilder.Append(prop.Name);
                         stringBuilder.Append(",");
 
-                        int progressVariation = (int)(tempI / (double)totalDataCount * 100);
+                        int progressVariation = (int)(progressCount / (double)totalDataCount * 100);
                         if (progressVariation != lastReportedProgress)
                         {
                             ProgressChanged?.Invoke(progressVariation);
                             lastReportedProgress = progressVariation;
                         }
-                        tempI++;
+                        progressCount++;
                     }
 
                 }
 
                 stringBuilder.AppendLine();
 
-                tempI = 1;
-                totalDataCount = ts.Count;
+                progressCount = 1;
+                totalDataCount = data.Count;
 
-                foreach (T item in ts)
+                foreach (T item in data)
                 {
                     foreach (PropertyInfo prop in item.GetType().GetProperties())
                     {
@@ -199,13 +199,13 @@ namespace BT910.Services
                     }
                     stringBuilder.AppendLine();
 
-                    int progressVariation = (int)(tempI / (double)totalDataCount * 100);
+                    int progressVariation = (int)(progressCount / (double)totalDataCount * 100);
                     if (progressVariation != lastReportedProgress)
                     {
                         ProgressChanged?.Invoke(progressVariation);
                         lastReportedProgress = progressVariation;
                     }
-                    tempI++;
+                    progressCount++;
                 }
 
                 File.WriteAllText(fileName, stringBuilder.ToString(), Encoding.UTF8);
