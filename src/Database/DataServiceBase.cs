@@ -90,7 +90,7 @@ namespace BT910.Database
                 }
 
                 _dbSet.Remove(entity);
-                var progress = (int)((double)index / (double)count * 100);
+                var progress = (int)((double)index / count * 100);
                 if (progress != lastProgress)
                 {
                     ProgressChanged?.Invoke(progress);
@@ -177,8 +177,7 @@ namespace BT910.Database
                     sql = $"SELECT * FROM {tableName} WHERE {queryString} ORDER BY TestTime DESC";
                 }
 
-                var searchResult = await _dbSet.FromSqlRaw(sql, parameters).AsNoTracking().ToListAsync();
-                return searchResult;
+                return await _dbSet.FromSqlRaw(sql, parameters).AsNoTracking().ToListAsync();
             }
             catch (Exception ex)
             {

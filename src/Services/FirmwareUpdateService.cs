@@ -73,10 +73,8 @@ public class FirmwareUpdateService
         foreach (var (fileName, filePath) in files)
         {
             var firmwareFilename = Regex.Replace(fileName, @"\.bin$", "",RegexOptions.IgnoreCase);
-            var filepath = filePath;
 
-            var pattern = LandarenTesterConstants.DeviceVersionPattern;
-            Match match = Regex.Match(firmwareFilename, pattern);
+            Match match = Regex.Match(firmwareFilename, LandarenTesterConstants.DeviceVersionPattern);
             if (!match.Success)
             {
                 return FirmwareUpdateResult.FileNotFound;
@@ -110,11 +108,11 @@ public class FirmwareUpdateService
 
             if (firmwareFilename.Contains("FLS"))
             {
-                flashFilePath = filepath;
+                flashFilePath = filePath;
             }
             else
             {
-                mainProgramFilePath = filepath;
+                mainProgramFilePath = filePath;
             }
         }
 
@@ -177,7 +175,6 @@ public class FirmwareUpdateService
                 try
                 {
                     cmdProcess.Start();
-                    var startTime = DateTime.Now;
 
                     cmdProcess.OutputDataReceived += (sender, e) =>
                     {
@@ -188,7 +185,6 @@ public class FirmwareUpdateService
                         }
                         else
                         {
-                            startTime = DateTime.Now;
                             LogService.Debug(e.Data);
                         }
                     };
@@ -202,7 +198,6 @@ public class FirmwareUpdateService
                         }
                         else
                         {
-                            startTime = DateTime.Now;
                             LogService.Debug(e.Data);
                         }
                     };
@@ -260,19 +255,15 @@ public class FirmwareUpdateService
     {
         try
         {
-            var startTime = DateTime.Now;
             int exitCode = RunEXE(@"STM32CubeProgrammer\bin\STM32_Programmer_CLI.exe",
                 "-c port=usb1 -g " + address); //reset system 
-            var duration = DateTime.Now - startTime;
-            var StrTime = duration.TotalMilliseconds.ToString();
             Thread.Sleep(500);
             return exitCode;
         }
         catch (Exception ex)
         {
-            var exitCode = -1;
             LogService.Debug(ex.Message);
-            return exitCode;
+            return -1;
         }
     }
 

@@ -44,7 +44,6 @@ namespace BT910.Services
             // Calculate headers and column widths
             List<string> headers = GetHeaders(dataSelected);
             var items = dataSelected.ToList();
-            var columnCount = headers.Count;
             var columnWidths = CalculateColumnWidths(headers, items, settings);
             int totalColumnWidth = columnWidths.Sum();
             int startAxisX = (settings.WidthPerPage - totalColumnWidth) / 2; // Center the content
@@ -133,13 +132,11 @@ namespace BT910.Services
 
             if (settings.Culture.Name.StartsWith("zh") == true)
             {
-                var ceiling = (int)Math.Ceiling(formattedText.WidthIncludingTrailingWhitespace);
-                return ceiling;
+                return (int)Math.Ceiling(formattedText.WidthIncludingTrailingWhitespace);
             }
             else
             {
-                var ceiling = (int)Math.Ceiling(formattedText.MinWidth);
-                return ceiling;
+                return (int)Math.Ceiling(formattedText.MinWidth);
             }
         }
         private static FormattedText ForceTextOverflow(string originalText, double maxWidth, PreviewSettings settings)

@@ -31,8 +31,7 @@ namespace BT910.Services
                 string retStr = await Task.Run(() =>
                     {
                         //送一個資料
-                        var resStr = ComPortService.SendReceiveData(TesterProtocol.ERASE_DEVICE_DATA_COMMAND);
-                        return resStr;
+                        return ComPortService.SendReceiveData(TesterProtocol.ERASE_DEVICE_DATA_COMMAND);
                     });
 
                 if (retStr.Length > 0 && retStr.Contains(TesterProtocol.ERASE_DEVICE_DATA_SUCCESS_COMMAND))
@@ -57,13 +56,11 @@ namespace BT910.Services
 
             try
             {
-                string retStr = await Task.Run(() =>
+                return await Task.Run(() =>
                 {
                     //送一個資料
-                    var resStr = ComPortService.SendReceiveData(TesterProtocol.RECEIVE_DATA_COMMAND); 
-                    return resStr;
+                    return ComPortService.SendReceiveData(TesterProtocol.RECEIVE_DATA_COMMAND);
                 });
-                                    return retStr;
 
             }
             catch (Exception ex)
@@ -84,8 +81,7 @@ namespace BT910.Services
 
             return await Task.Run(() =>
             {
-                var resStr = ComPortService.SendReceiveData(command);
-                return resStr;
+                return ComPortService.SendReceiveData(command);
             });
         }
     }

@@ -375,9 +375,7 @@ where TModel : TestResultBase<TDto>
     {
         try
         {
-            var tempData = (TModel)dataContext;
-
-            IEnumerable<TModel> DataSelected = new List<TModel>() { tempData };
+            IEnumerable<TModel> DataSelected = new List<TModel>() { (TModel)dataContext };
             await Task.Run(() =>
             {
                 _testResultService.Update(ConvertToDtoList(DataSelected));

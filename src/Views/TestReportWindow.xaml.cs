@@ -79,7 +79,7 @@ namespace BT910.Views
                 new RoutedEventHandler((s, e) =>
                 {
                     var textbox = s as TextBox;
-                    DataGridTestNoteUpdate?.Invoke((textbox as FrameworkElement).DataContext);
+                    DataGridTestNoteUpdate?.Invoke(textbox.DataContext);
                 })
             );
 
