@@ -212,15 +212,8 @@ namespace BT910.Database
                 return p.GetColumnName();
             }).Where(x => x != "Id");  // 排除主键ID属性 
 
-            IEnumerable<string> conditions;
-            if (searchKey.Contains('%'))
-            {
-                conditions = properties.Select(column => column + " LIKE {0}");
-            }
-            else
-            {
-                conditions = properties.Select(column => column + " LIKE {0}");
-            }
+            // the parameter holds the pattern: the keyword itself where it has a %, else %keyword%
+            var conditions = properties.Select(column => column + " LIKE {0}");
             return string.Join(" OR ", conditions);   // 如果之前没有匹配的枚举类型属性，则使用searchKey进行模糊匹配 
         }
     }
