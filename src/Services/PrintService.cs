@@ -62,7 +62,8 @@ namespace BT910.Services
             #endregion
             foreach (var item in items)
             {
-                if (IsNewPageNeeded(currentHeight, CalculateCellHeight(item, headers.Count, columnWidths, settings), settings))
+                int rowHeight = CalculateCellHeight(item, headers.Count, columnWidths, settings);
+                if (IsNewPageNeeded(currentHeight, rowHeight, settings))
                 {
                     previewImage.Add(CreateBitmapFromDrawing(drawingVisual, drawingContext, settings));
                     drawingVisual = new DrawingVisual();
@@ -71,7 +72,7 @@ namespace BT910.Services
                     currentRow = 0;
                     DrawInitialPage(drawingContext, headers, columnWidths, startAxisX, ref currentHeight, ref currentRow, settings);
                 }
-                DrawDataRow(drawingContext, item, headers, columnWidths, startAxisX, ref currentHeight, settings);
+                DrawDataRow(drawingContext, item, headers, columnWidths, startAxisX, rowHeight, ref currentHeight, settings);
                 int progressPercent = (int)((progressCount / (double)totalDataCount) * 100);
                 // 只有當進度百分比改變時才報告
                 if (progressPercent != lastReportedProgress)
@@ -232,12 +233,10 @@ namespace BT910.Services
             }
             drawingContext.DrawText(formattedHeader, new System.Windows.Point(x + settings.TextPadding, y + settings.TextPadding));
         }
-        private static void DrawDataRow(DrawingContext drawingContext, object item, List<string> headers, List<int> columnWidths, int startAxisX, ref int currentHeight, PreviewSettings settings)
+        private static void DrawDataRow(DrawingContext drawingContext, object item, List<string> headers, List<int> columnWidths, int startAxisX, int cellHeight, ref int currentHeight, PreviewSettings settings)
         {
             PropertyInfo[] properties = item.GetType().GetProperties();
             int startX = startAxisX;
-            // Calculate row height
-            int cellHeight = CalculateCellHeight(item, headers.Count, columnWidths, settings);
             // Draw row cells
             for (int colIndex = 0; colIndex < headers.Count; colIndex++)
             {
